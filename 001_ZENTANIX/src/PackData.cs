@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public class PackData
+{
+    public List<LevelData> levels;
+
+    public PackData()
+    {
+        // Starts with an empty list so levels is non-null after construction.
+        levels = new List<LevelData>();
+    }
+}
