@@ -1,0 +1,120 @@
+// Stand-in for Unity's UI and event system: Graphic, Image, Button, Toggle, Slider, InputField, CanvasScaler, EventSystem and pointer handlers.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public int pixelDragThreshold = 10;
+
+        public static EventSystem current => Object.FindObjectOfType<EventSystem>();
+    }
+
+    public class BaseEventData
+    {
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem)
+        {
+        }
+
+        public Vector2 position { get; set; }
+    }
+
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IPointerEnterHandler : IEventSystemHandler
+    {
+        void OnPointerEnter(PointerEventData eventData);
+    }
+
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
+    }
+}
+
+namespace UnityEngine.UI
+{
+    /// <summary>Anything drawn on a canvas; holds its colour.</summary>
+    public class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+
+        public RectTransform rectTransform => (RectTransform)transform;
+    }
+
+    public class MaskableGraphic : Graphic
+    {
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1f;
+
+        public void SetNativeSize()
+        {
+        }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable = true;
+    }
+
+    public class Button : Selectable
+    {
+    }
+
+    public class Toggle : Selectable
+    {
+        public bool isOn;
+    }
+
+    /// <summary>A slider whose value stays within [minValue, maxValue].</summary>
+    public class Slider : Selectable
+    {
+        public float minValue;
+        public float maxValue = 1f;
+
+        [SerializeField]
+        private float m_Value;
+
+        public float value
+        {
+            get { return m_Value; }
+            set { m_Value = Mathf.Clamp(value, minValue, maxValue); }
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public string text = "";
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public Vector2 referenceResolution = new Vector2(800, 600);
+        public float matchWidthOrHeight;
+    }
+}
