@@ -30,7 +30,7 @@ public class BlockSlot
     {
         // Empty, NONE-type or already removed blocks all count as no block.
         if (Block == null)          return false;
-        if (Block.TT == TileType.NONE) return false;
+        if (Block.TT == TileType.None) return false;
         if (Block.IsRemove)         return false;
 
         return true;

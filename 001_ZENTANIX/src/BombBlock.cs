@@ -44,14 +44,14 @@ public class BombBlock : CBlock
                 if (this == block)          continue;
                 if (block.IsRemove)         continue;
                 // Item, special and fixed tiles are not destroyed by the blast.
-                if (block.TT == TileType.CC)        continue;
-                if (block.TT == TileType.FCC)       continue;
-                if (block.TT == TileType.ROWHIT)    continue;
-                if (block.TT == TileType.COLUMNHIT) continue;
-                if (block.TT == TileType.MOVEUP)    continue;
-                if (block.TT == TileType.INFINITYFIXED) continue;
-                if (block.TT == TileType.BALLADD)   continue;
-                if (block.TT == TileType.BOOSTER)   continue;
+                if (block.TT == TileType.Cc)        continue;
+                if (block.TT == TileType.Fcc)       continue;
+                if (block.TT == TileType.RowHit)    continue;
+                if (block.TT == TileType.ColumnHit) continue;
+                if (block.TT == TileType.MoveUp)    continue;
+                if (block.TT == TileType.Infinity) continue;
+                if (block.TT == TileType.BallAdd)   continue;
+                if (block.TT == TileType.Booster)   continue;
                 
                 block.RemoveBlock();
             }

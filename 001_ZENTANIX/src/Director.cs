@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using Alpha;
 
 using PriveLio;
-using PriveLio.Context;
+using static PriveLio.Context;
 using PriveLio.Diagnostics;
 using PriveLio.Store;
 

@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using Data;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Data;
 
 /// <summary>
 /// Builds and resizes the editor grid: 11 cells wide, height rows, and one LineTile per row. Tiles

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using ProtoBuf;
 using UnityEngine;
 
+namespace Data;
+
 [System.Serializable]
 [ProtoContract]
 public class LevelData : ContextHolder<LevelData.Record>
@@ -39,6 +41,7 @@ public class LevelData : ContextHolder<LevelData.Record>
     public int star2;
     [ProtoMember(7)]
     public int star3;
+    protected override string ContextKey => key;
 
     public LevelData()
     {

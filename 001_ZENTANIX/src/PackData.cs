@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+namespace Data;
+
 [System.Serializable]
 public class PackData
 {

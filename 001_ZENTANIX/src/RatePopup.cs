@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Alpha;
 using DG.Tweening;
 using PriveLio;
+using static PriveLio.Context;
 using PriveLio.Store;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Alpha;
 using PriveLio;
+using static PriveLio.Context;
 using PriveLio.Store;
 
 /// <summary>

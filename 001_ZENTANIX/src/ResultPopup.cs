@@ -7,7 +7,6 @@ using DG.Tweening;
 using BNB;
 using PriveLio;
 using Data;
-using Data.SaveData;
 using TMPro;
 
 /// <summary>

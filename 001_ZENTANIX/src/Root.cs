@@ -2,6 +2,8 @@ using Data;
 using UnityEngine;
 using UnityEngine.Assertions;
 
+namespace Data.SaveData;
+
 /// <summary>
 /// Binds the generic data container to the Data.Root type.
 /// </summary>

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Alpha;
 using PriveLio;
+using static PriveLio.Context;
 using PriveLio.Store;
 using TMPro;
 using BNB;

@@ -1,5 +1,7 @@
 using ProtoBuf;
 
+namespace Data;
+
 [System.Serializable]
 [ProtoContract]
 public class TileData

@@ -143,7 +143,7 @@ public class TutorialHandler : MonoBehaviour
         // their text drop to order 0, behind the overlay.
         for (int i = 0; i < GameManager.Instance.Blocks.Count; i++)
         {
-            if (GameManager.Instance.Blocks[i].TT == TileType.BOOSTER)
+            if (GameManager.Instance.Blocks[i].TT == TileType.Booster)
             {
                 GameManager.Instance.Blocks[i].ChangeOrderInLayer(10);
                 GameManager.Instance.Blocks[i].myTransform.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.5f)
@@ -183,7 +183,7 @@ public class TutorialHandler : MonoBehaviour
 
         for (int i = 0; i < GameManager.Instance.Blocks.Count; i++)
         {
-            if (GameManager.Instance.Blocks[i].TT == TileType.BOOSTER)
+            if (GameManager.Instance.Blocks[i].TT == TileType.Booster)
             {
                 GameManager.Instance.Blocks[i].ChangeOrderInLayer(0);
                 DOTween.Kill(GameManager.Instance.Blocks[i], false);
@@ -264,7 +264,7 @@ public class TutorialHandler : MonoBehaviour
 
             for (int i = 0; i < GameManager.Instance.Blocks.Count; i++)
             {
-                if (GameManager.Instance.Blocks[i].TT == TileType.BOOSTER)
+                if (GameManager.Instance.Blocks[i].TT == TileType.Booster)
                 {
                     GameManager.Instance.Blocks[i].ChangeOrderInLayer(0);
                     DOTween.Kill(GameManager.Instance.Blocks[i], false);

@@ -1,5 +1,7 @@
 #pragma warning disable CS1591, CS0612, CS3021, IDE1006
 using global::System;
+namespace DataBuilder
+{
 
 	public sealed class DataBuilder : global::ProtoBuf.Meta.TypeModel
 	{
@@ -25,7 +27,7 @@ using global::System;
 		/// <summary>
 		/// Keys outside 0 to 4 fall through silently and produce no output.
 		/// </summary>
-		protected internal override void Serialize(int key, object value, global::ProtoBuf.ProtoWriter writer) {
+		protected override void Serialize(int key, object value, global::ProtoBuf.ProtoWriter writer) {
 			switch (key)
 			{
 			case 0: Write((global::Data.GameData)value, writer); break;
@@ -36,7 +38,7 @@ using global::System;
 			}
 		}
 
-		protected internal override object Deserialize(int key, object value, global::ProtoBuf.ProtoReader source) {
+		protected override object Deserialize(int key, object value, global::ProtoBuf.ProtoReader source) {
 			switch (key)
 			{
 			case 0: return Read((global::Data.GameData)value, source);
@@ -414,4 +416,5 @@ using global::System;
 
 	}
 
+}
 #pragma warning restore CS1591, CS0612, CS3021, IDE1006
