@@ -1,0 +1,8 @@
+/// <summary>
+/// Seasonal look chosen at loading.
+/// </summary>
+public enum THEME
+{
+    NORMAL,
+    XMAS,
+}
