@@ -115,9 +115,11 @@ namespace UnityEngine
                     }
                 }
             }
+            // A behaviour enabled during this frame's updates waits for the next frame.
+            var running = behaviours.Where(b => b.onEnabled && b.started).ToList();
             foreach (var name in new[] { "FixedUpdate", "Update", "LateUpdate" })
             {
-                foreach (var mb in behaviours)
+                foreach (var mb in running)
                 {
                     if (mb.onEnabled && mb.started)
                     {

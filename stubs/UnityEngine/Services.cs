@@ -319,7 +319,8 @@ namespace UnityEngine
                         && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                     {
                         var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
-                        p.Get = f.GetValue;
+                        // Unity writes a null string as "".
+                        p.Get = f.FieldType == typeof(string) ? o => f.GetValue(o) ?? "" : f.GetValue;
                         p.Set = f.SetValue;
                         info.Properties.Add(p);
                     }

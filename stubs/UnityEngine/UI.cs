@@ -70,7 +70,15 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
+        [SerializeField]
+        private float fill = 1f;
+
+        /// <summary>Clamped to 0..1, as Unity does.</summary>
+        public float fillAmount
+        {
+            get { return fill; }
+            set { fill = Mathf.Clamp01(value); }
+        }
 
         public void SetNativeSize()
         {
