@@ -523,6 +523,7 @@ public class GameManager : Singleton<GameManager>
     private void ResetBall(Ball ball)
     {
         DOTween.Kill(ball.GetTransform);
+        ball.StopInPlace();
         ball.Init(camSize);
         ball.GetTransform.position = launchPoint;
         ball.SetVisible(true);
