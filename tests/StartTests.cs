@@ -150,7 +150,7 @@ public class StartTests : GameTest
         Assert.Equal(new[] { "UNDER_100_COINS 1" }, DWATTHelper.Events);
     }
 
-    /// <summary>Job 4: widgets in snake order with locks, stars, arrows and reward icon; a locked tap does nothing, an open one plays.</summary>
+    /// <summary>Job 4: widgets in snake order with locks, stars, arrows, reward icon and the current level's pudding; a locked tap does nothing, an open one plays.</summary>
     [Fact]
     public void LevelSelectPage()
     {
@@ -172,6 +172,12 @@ public class StartTests : GameTest
         string arrows = string.Join(" ", Host.SceneObjects.Select(g => g.GetComponent<LevelWidget>()).Where(w => w != null && w.gameObject.activeInHierarchy)
             .Select(w => Array.FindIndex((GameObject[])Scenes.Get(w, "arrows"), a => a.activeSelf)));
         Assert.Equal("1 1 1 1 2 -1 0 0 0 0", arrows);
+        var puddings = Host.SceneObjects.Select(g => g.GetComponent<LevelWidget>()).Where(w => w != null && w.gameObject.activeInHierarchy)
+            .ToDictionary(w => ((Data.LevelData)Scenes.Get(w, "levelData")).index + 1, w => (PuddingAnimation)Scenes.Get(w, "puddingAnimation"));
+        Assert.Equal((true, false, false), (puddings[7].enabled, puddings[8].enabled, puddings[1].enabled));
+        Vector3 scale = puddings[7].transform.localScale;
+        Run("wait 0.2");
+        Assert.NotEqual(scale, puddings[7].transform.localScale);
         text = Run("tap LevelWidget[11].OnClickLevelWidget", "wait 1.5", "screen");
         Assert.Contains("page: LevelPage", text);
         text = Run("tap LevelWidget[12].OnClickLevelWidget", "wait 1.5", "screen");
