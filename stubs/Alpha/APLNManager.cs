@@ -14,8 +14,6 @@ namespace Alpha
 
         public void AddListener(T listener) => listeners.Add(listener);
 
-        public void RemoveListener(T listener) => listeners.Remove(listener);
-
         public void RemoveAllListeners() => listeners.Clear();
 
         internal void Invoke(Action<T> call) => listeners.ToList().ForEach(call);

@@ -61,9 +61,6 @@ namespace Alpha
 
         public event Action<Transform, int> OnUpdateItemInfo;
 
-        /// <summary>The cells shown, in index order.</summary>
-        public List<Transform> Cells => cells;
-
         /// <summary>Releases the cells, then makes one per index from start while they fit and index &lt; totalCount.</summary>
         public void RefillCells(int start = 0)
         {

@@ -9,22 +9,18 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        OutBack
+        Linear, OutQuad, OutCubic
     }
 
     public enum LoopType
     {
         Restart,
-        Yoyo,
-        Incremental
+        Yoyo
     }
 
     public delegate T DOGetter<out T>();
 
     public delegate void DOSetter<in T>(T pNewValue);
-
-    public delegate void TweenCallback();
 
     /// <summary>A value change over time; loops -1 repeat for ever.</summary>
     public abstract class Tween
@@ -38,7 +34,6 @@ namespace DG.Tweening
         internal float elapsed;
         internal bool started;
         internal bool killed;
-        internal TweenCallback onComplete;
 
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
 
@@ -194,7 +189,6 @@ namespace DG.Tweening
                 if (t.Goto(t.elapsed))
                 {
                     t.Kill();
-                    t.onComplete?.Invoke();
                 }
             }
         }
@@ -203,19 +197,10 @@ namespace DG.Tweening
 
         internal static float Evaluate(Ease ease, float t)
         {
-            const float s = 1.70158f;
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1f) / 2f;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - (float)Math.Pow(-2 * t + 2, 2) / 2;
-                case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: return 1 - (float)Math.Pow(1 - t, 3);
-                case Ease.InOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - (float)Math.Pow(-2 * t + 2, 3) / 2;
-                case Ease.OutBack: return 1 + (s + 1) * (float)Math.Pow(t - 1, 3) + s * (float)Math.Pow(t - 1, 2);
                 default: return 1 - (1 - t) * (1 - t);
             }
         }
@@ -246,12 +231,6 @@ namespace DG.Tweening
         {
             t.loops = loops;
             t.loopType = loopType;
-            return t;
-        }
-
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onComplete = action;
             return t;
         }
 
@@ -289,10 +268,6 @@ namespace DG.Tweening
 
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) => DOTween.Make(t, () => t.localScale, v => t.localScale = v, endValue, duration, Vector3.LerpUnclamped);
 
-        public static Tweener DOScale(this Transform t, float endValue, float duration) => t.DOScale(new Vector3(endValue, endValue, endValue), duration);
-
         public static Tweener DOColor(this Graphic g, Color endValue, float duration) => DOTween.Make(g, () => g.color, v => g.color = v, endValue, duration, DOTween.ColorLerp);
-
-        public static Tweener DOColor(this SpriteRenderer r, Color endValue, float duration) => DOTween.Make(r, () => r.color, v => r.color = v, endValue, duration, DOTween.ColorLerp);
     }
 }

@@ -19,11 +19,6 @@ namespace Firebase.Messaging
     /// <summary>Carries a push token.</summary>
     public class TokenReceivedEventArgs : EventArgs
     {
-        public TokenReceivedEventArgs(string token)
-        {
-            Token = token;
-        }
-
         public string Token { get; }
     }
 
@@ -31,9 +26,6 @@ namespace Firebase.Messaging
     public static class FirebaseMessaging
     {
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
-
-        /// <summary>For tests only: raises TokenReceived.</summary>
-        public static void ReceiveTokenForTests(string token) => TokenReceived?.Invoke(null, new TokenReceivedEventArgs(token));
     }
 }
 

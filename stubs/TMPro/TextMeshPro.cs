@@ -9,27 +9,16 @@ namespace TMPro
         [SerializeField]
         private string m_text = "";
 
-        public float fontSize = 36f;
-
         public string text
         {
             get { return m_text; }
             set { m_text = value ?? ""; }
         }
-
-        public float alpha
-        {
-            get { return color.a; }
-            set { color = new Color(color.r, color.g, color.b, value); }
-        }
-
-        public void SetText(string value) => text = value;
     }
 
     /// <summary>Text drawn in the world.</summary>
     public class TextMeshPro : TMP_Text
     {
-        public int sortingOrder;
     }
 
     /// <summary>Text drawn on a canvas.</summary>

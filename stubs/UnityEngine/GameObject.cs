@@ -13,10 +13,6 @@ namespace UnityEngine
         internal bool isPrefab;
         private RectTransform myTransform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -32,8 +28,6 @@ namespace UnityEngine
         }
 
         public Transform transform => myTransform;
-
-        public GameObject gameObject => this;
 
         public int layer { get; set; }
 
@@ -93,31 +87,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            Collect(this, includeInactive, list);
-            return list.ToArray();
-        }
-
-        private static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
-        {
-            if (!includeInactive && !go.activeInHierarchy)
-            {
-                return;
-            }
-            list.AddRange(go.GetComponents<T>());
-            foreach (Transform child in go.transform)
-            {
-                Collect(child.gameObject, includeInactive, list);
-            }
-        }
-
         public T GetComponentInParent<T>()
         {
             for (var t = transform; t != null; t = t.parent)
@@ -133,10 +102,6 @@ namespace UnityEngine
 
         /// <summary>Calls the named method (public or private) on every component that has it.</summary>
         public void SendMessage(string methodName) => Host.Send(this, methodName, null, false, true);
-
-        public void SendMessage(string methodName, object value) => Host.Send(this, methodName, value, true, true);
-
-        public static GameObject Find(string name) => Host.SceneObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
     /// <summary>Base of everything attached to a GameObject.</summary>
@@ -154,25 +119,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 
         public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-
-        public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
     }
 
     /// <summary>A component that can be enabled and disabled.</summary>
@@ -192,8 +141,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => enabledField && gameObject.activeInHierarchy;
     }
 
     /// <summary>Base of game scripts; the host calls their lifecycle methods by name.</summary>
@@ -221,14 +168,6 @@ namespace UnityEngine
             if (routine != null)
             {
                 Host.StopCoroutine(routine);
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in Host.coroutines.Where(c => c.routine == routine).ToList())
-            {
-                Host.StopCoroutine(co);
             }
         }
 

@@ -39,18 +39,9 @@ namespace UnityEngine
 
         public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null);
-
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent);
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent);
         }
 
         /// <summary>Destroys the object (a GameObject with its children) at the end of the frame.</summary>

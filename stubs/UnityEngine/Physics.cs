@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public bool isKinematic;
     }
 
     public class Collider2D : Behaviour
@@ -25,7 +24,6 @@ namespace UnityEngine
 
     public class CircleCollider2D : Collider2D
     {
-        public float radius = 0.5f;
     }
 
     /// <summary>What the host hands to OnCollisionEnter2D: the other object and its collider.</summary>

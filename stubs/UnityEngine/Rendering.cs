@@ -33,7 +33,6 @@ namespace UnityEngine
         private bool enabledField = true;
 
         public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public bool enabled
         {
@@ -44,8 +43,6 @@ namespace UnityEngine
                 Host.UpdateState(this);
             }
         }
-
-        public bool isVisible => visible;
     }
 
     public class SpriteRenderer : Renderer
@@ -60,23 +57,11 @@ namespace UnityEngine
         public Sprite()
         {
         }
-
-        public Sprite(string name) => this.name = name;
-
-        public static Sprite Create(string name) => new Sprite(name);
     }
 
     public class LineRenderer : Renderer
     {
         private Vector3[] positions = new Vector3[0];
-
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { System.Array.Resize(ref positions, value); }
-        }
-
-        public void SetPosition(int index, Vector3 position) => positions[index] = position;
 
         public void SetPositions(Vector3[] newPositions)
         {
@@ -85,33 +70,25 @@ namespace UnityEngine
                 positions[i] = newPositions[i];
             }
         }
-
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public enum RenderMode
     {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
+        ScreenSpaceCamera = 1
     }
 
     public class Canvas : Behaviour
     {
         public RenderMode renderMode;
         public Camera worldCamera;
-        public int sortingOrder;
     }
 
     /// <summary>Records that it plays; no sound is made.</summary>
     public class AudioSource : Behaviour
     {
-        public float volume = 1f;
-
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 }
 
@@ -120,6 +97,5 @@ namespace UnityEngine.Rendering
     public class SortingGroup : Behaviour
     {
         public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 
@@ -18,7 +17,6 @@ namespace UnityEngine
         public static float deltaTime => 1f / 60f;
         public static int frameCount { get; internal set; }
         internal static double exactTime => frameCount / 60.0;
-        public static float time => (float)exactTime;
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
     }
 
@@ -31,7 +29,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 mousePosition { get; set; }
 
         private static string KeyName(KeyCode key)
         {
@@ -65,8 +62,6 @@ namespace UnityEngine
                 mouseHeld.Remove(button);
             }
         }
-
-        public static void SetAxis(string name, float value) => axes[name] = value;
 
         internal static void NextFrame()
         {
@@ -125,12 +120,6 @@ namespace UnityEngine
             Data.ints[key] = value;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Remove(key);
-            Data.floats[key] = value;
-        }
-
         public static void SetString(string key, string value)
         {
             Remove(key);
@@ -138,12 +127,9 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
         public static void DeleteKey(string key) => Remove(key);
-
-        public static void DeleteAll() => store = new Store();
 
         public static void Save()
         {
@@ -157,12 +143,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception) => LogError(exception);
     }
 
     public static class Application
@@ -205,12 +187,6 @@ namespace UnityEngine
     /// <summary>A text or binary file loaded from Resources.</summary>
     public class TextAsset : Object
     {
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text) => bytes = Encoding.UTF8.GetBytes(text);
-
         internal TextAsset(string name, byte[] bytes)
         {
             this.name = name;
@@ -218,7 +194,6 @@ namespace UnityEngine
         }
 
         public byte[] bytes { get; }
-        public string text => Encoding.UTF8.GetString(bytes);
     }
 
     public static class Resources
@@ -250,8 +225,6 @@ namespace UnityEngine
         }
 
         public static Object Load(string path) => Load(path, typeof(Object));
-
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
     }
 
     public static class Screen
@@ -272,11 +245,6 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        public int value;
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
-
         /// <summary>Default is 0 and BG is 8; any other name is -1.</summary>
         public static int NameToLayer(string layerName) => layerName == "Default" ? 0 : layerName == "BG" ? 8 : -1;
     }
@@ -344,8 +312,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static AsyncOperation LoadSceneAsync(string sceneName) => Host.QueueSceneLoad(sceneName, 3);
-
-        public static void LoadScene(string sceneName) => Host.QueueSceneLoad(sceneName, 0);
     }
 }
 
@@ -367,12 +333,5 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message = null)
-        {
-            if (!condition)
-            {
-                Debug.LogError("Assertion failed: " + message);
-            }
-        }
     }
 }

@@ -62,8 +62,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
-        public void SetParent(Transform p) => SetParent(p, true);
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == parentTransform)
@@ -85,21 +83,6 @@ namespace UnityEngine
                 Host.MakePrefab(gameObject);
             }
             Host.Refresh(gameObject);
-        }
-
-        /// <summary>A descendant by name or by a path such as "a/b".</summary>
-        public Transform Find(string path)
-        {
-            var t = this;
-            foreach (var part in path.Split('/'))
-            {
-                t = t.children.Find(c => c.name == part);
-                if (t == null)
-                {
-                    return null;
-                }
-            }
-            return t;
         }
 
         public void Translate(Vector3 translation) => position += translation;

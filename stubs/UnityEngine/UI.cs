@@ -10,8 +10,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public int pixelDragThreshold = 10;
-
-        public static EventSystem current => Object.FindObjectOfType<EventSystem>();
     }
 
     public class BaseEventData
@@ -20,11 +18,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem)
-        {
-        }
-
-        public Vector2 position { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -58,9 +51,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-
-        public RectTransform rectTransform => (RectTransform)transform;
     }
 
     public class MaskableGraphic : Graphic
@@ -122,7 +112,5 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : UIBehaviour
     {
-        public Vector2 referenceResolution = new Vector2(800, 600);
-        public float matchWidthOrHeight;
     }
 }
