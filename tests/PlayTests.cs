@@ -105,7 +105,7 @@ public class PlayTests : GameTest
             Game.Blocks.Where(b => b.TT != TileType.Normal).Select(b => b.TT));
     }
 
-    /// <summary>Job 10: three boosters fill the gauge and make the button usable (not before, nor while balls fly); the armed aim draws the three-bounce golden line and the shot's power balls take two life.</summary>
+    /// <summary>Job 10: three boosters fill the gauge and make the button usable (not before); undo takes back a booster collected in the shot; the armed aim draws the three-bounce golden line, the shot's power balls take two life, and undoing it leaves the booster armed.</summary>
     [Fact]
     public void FullGaugeArmsAGoldenPowerShot()
     {
@@ -121,8 +121,13 @@ public class PlayTests : GameTest
         Assert.False(Game.boosterHandler.IsArmed);
         Shoot();
         Hit(boosters[2]);
-        Assert.Contains("btnBooster: booster\n", Run("tap BoosterHandler.OnClickBooster", "screen").Replace("\r", ""));
-        Assert.False(Game.boosterHandler.IsArmed);
+        Assert.Contains("btnBooster: booster\n", Run("screen").Replace("\r", ""));
+        string undone = Run("tap GameManager.Undo", "wait 0.5", "screen");
+        Assert.Contains("gaugeBar: 67%", undone);
+        Assert.Contains("btnBooster: booster (off)", undone);
+        Assert.False(boosters[2].IsRemove);
+        Shoot();
+        Hit(boosters[2]);
         Assert.Contains("gaugeBar: 100%", EndTurn() + Run("screen"));
 
         string aim = Run("tap BoosterHandler.OnClickBooster", "tap JoystickHandler.OnPointerDown", "tap JoystickHandler.OnSliderChangeValue 0.05", "screen");
@@ -130,12 +135,17 @@ public class PlayTests : GameTest
         Assert.Contains("gaugeBar: 0%", aim);
         Assert.Equal(3, Host.SceneObjects.Count(g => g.activeInHierarchy && g.GetComponent<Guide>() is Guide d && SpriteOf(d) == "obj_ball"));
 
-        Run("tap JoystickHandler.OnPointerUp", "wait 1");
         CBlock brick = Blocks(TileType.Normal)[0];
-        Hit(brick);
-        Assert.Equal(1, brick.Life);
-        Assert.All(Game.BallList, b => Assert.Equal("obj_ball_power", SpriteOf(b)));
-        Assert.False(Game.boosterHandler.IsArmed);
+        for (int shot = 0; shot < 2; shot++)
+        {
+            Assert.True(Game.boosterHandler.IsArmed);
+            Shoot(0.05f);
+            Hit(brick);
+            Assert.Equal(1, brick.Life);
+            Assert.All(Game.BallList, b => Assert.Equal("obj_ball_power", SpriteOf(b)));
+            Assert.False(Game.boosterHandler.IsArmed);
+            Run("tap GameManager.Undo", "wait 0.5");
+        }
     }
 
     /// <summary>Job 11: level 1 shows the aiming step with the hand, the shot brings the second step, which closes itself after two seconds.</summary>
@@ -155,7 +165,7 @@ public class PlayTests : GameTest
         Assert.False(Game.tutorialHandler.IsTutorial);
     }
 
-    /// <summary>Job 11: level 4's first overlay lifts the boosters above it until OK; a full gauge opens the second, whose booster arms the shot.</summary>
+    /// <summary>Job 11: level 4's first overlay lifts the boosters above it until OK; a full gauge opens the second while the balls fly, whose booster arms the next shot.</summary>
     [Fact]
     public void LevelFourBoosterOverlaysCloseWithOkAndBooster()
     {
@@ -169,10 +179,15 @@ public class PlayTests : GameTest
 
         Shoot();
         boosters.Take(3).ToList().ForEach(Hit);
-        Assert.Contains("boosterTutorial2: The gauge is full", EndTurn() + Run("screen"));
+        Assert.Contains("boosterTutorial2: The gauge is full", Run("screen"));
         Assert.DoesNotContain("boosterTutorial2:", Run("tap TutorialHandler.OnClickBooster", "screen"));
         Assert.True(Game.boosterHandler.IsArmed);
         Assert.False(Game.tutorialHandler.IsTutorial);
+        EndTurn();
+        Shoot();
+        CBlock brick = Blocks(TileType.Normal)[0];
+        Hit(brick);
+        Assert.Equal(1, brick.Life);
     }
 
     /// <summary>Job 11: Escape closes level 4's first booster overlay as OK does.</summary>

@@ -14,15 +14,14 @@ public class BoosterHandler : MonoBehaviour
     [SerializeField] private ButtonStateControler boosterButton;
 
     private int count;
+    private int undoCount;
+    private bool undoArmed;
 
     public bool IsArmed { get; private set; }
 
     public void Init()
     {
-        count = 0;
-        IsArmed = false;
-        gauge.fillAmount = 0f;
-        boosterButton.SetUsable(false);
+        SetGauge(0, false);
     }
 
     public void UpdateGauge()
@@ -43,7 +42,8 @@ public class BoosterHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Works only with a full gauge while aiming; the gauge empties and the next shot is boosted.
+    /// Works only with a full gauge while aiming or while the balls fly; the gauge empties and the
+    /// next shot is boosted.
     /// </summary>
     public void OnClickBooster()
     {
@@ -52,25 +52,40 @@ public class BoosterHandler : MonoBehaviour
             return;
         }
 
-        if (Singleton<GameManager>.Instance.State != GameManager.GAMESTATE.READY)
+        if (Singleton<GameManager>.Instance.State == GameManager.GAMESTATE.END)
         {
             return;
         }
 
         APSound.Play("btn");
-        IsArmed = true;
-        count = 0;
-        gauge.fillAmount = 0f;
-        boosterButton.SetUsable(false);
+        SetGauge(0, true);
     }
 
     /// <summary>
-    /// Called by the shot: answers whether it is boosted and disarms.
+    /// Called by the shot: keeps the gauge and armed state for Undo, answers whether it is boosted
+    /// and disarms.
     /// </summary>
     public bool Use()
     {
-        bool isArmed = IsArmed;
+        undoCount = count;
+        undoArmed = IsArmed;
         IsArmed = false;
-        return isArmed;
+        return undoArmed;
+    }
+
+    /// <summary>
+    /// The gauge and armed state as they were before the undone shot.
+    /// </summary>
+    public void Undo()
+    {
+        SetGauge(undoCount, undoArmed);
+    }
+
+    private void SetGauge(int count, bool isArmed)
+    {
+        this.count = count;
+        IsArmed = isArmed;
+        gauge.fillAmount = (float)count / FULL_COUNT;
+        boosterButton.SetUsable(count >= FULL_COUNT);
     }
 }

@@ -146,11 +146,6 @@ public class CBlock : MonoBehaviour
 
     public virtual void OnCollistion(Collision2D collision)
     {
-        if (isRemove)
-        {
-            return;
-        }
-
         HitBlock();
     }
 

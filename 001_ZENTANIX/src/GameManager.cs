@@ -58,10 +58,10 @@ public class GameManager : Singleton<GameManager>
     public void Init(Data.LevelData level)
     {
         camSize = camera.orthographicSize;
-        cellSize = CELL * System.Math.Min(camSize / 5.68f, 1f);
+        cellSize = CELL * Mathf.Min(camSize / 5.68f, 1f);
         launchPoint = new Vector3(0f, FLOOR_Y, 0f);
 
-        int rows = System.Math.Max(level.height, TOP_HEIGHT + 1) + 5;
+        int rows = Mathf.Max(level.height, TOP_HEIGHT + 1) + 5;
         Slots = new List<BlockSlot>();
         for (int i = 0; i < rows * WIDTH; i++)
         {
@@ -91,7 +91,7 @@ public class GameManager : Singleton<GameManager>
             Slots[index].Block = block;
         }
 
-        AddBalls(System.Math.Max(level.ballCount, 1));
+        AddBalls(Mathf.Max(level.ballCount, 1));
 
         scoreHandler.Init(level.star1, level.star2, level.star3);
         joystickHandler.Init();
@@ -298,8 +298,8 @@ public class GameManager : Singleton<GameManager>
     }
 
     /// <summary>
-    /// While balls fly: they return to the launch point, blocks get their life back, the score
-    /// and this shot's ball items are undone.
+    /// While balls fly: they return to the launch point, blocks get their life back, the score,
+    /// the booster gauge and this shot's ball items are undone.
     /// </summary>
     public void Undo()
     {
@@ -325,6 +325,7 @@ public class GameManager : Singleton<GameManager>
         }
 
         scoreHandler.Undo();
+        boosterHandler.Undo();
         ReleaseBallItems();
         bonusCount = 0;
         isBoosterShot = false;
@@ -377,7 +378,7 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     private Vector3 GetDirection(float value)
     {
-        value = System.Math.Clamp(value, 0f, 1f);
+        value = Mathf.Clamp(value, 0f, 1f);
         float angle = (170f - 160f * value) * Mathf.PI / 180f;
         return new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f);
     }

@@ -32,11 +32,6 @@ public class ItemBlock : CBlock
         HitLine(TT == TileType.RowHit);
     }
 
-    public override void HitBlock()
-    {
-        return;
-    }
-
     public override void OnCollistion(Collision2D collision)
     {
         return;
