@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public class Shell
 {
-    private const string Usage = "commands: tap Type[N].Method [args] | key NAME | mouse N | over INDEX [N] [KEY] | hit INDEX"
+    private const string Usage = "commands: tap Type[N].Method [args] | key NAME | mouse N | scroll VALUE | over INDEX [N] [KEY] | hit INDEX"
         + " | wait SECONDS | pause | resume | screen | quit";
 
     private List<GameObject> listed = new List<GameObject>();
@@ -63,6 +63,11 @@ public class Shell
                 Input.SetMouseButton(Int(w[1]), true);
                 Host.Step();
                 Input.SetMouseButton(Int(w[1]), false);
+                return;
+            case "scroll":
+                Input.SetAxis("Mouse ScrollWheel", float.Parse(w[1], CultureInfo.InvariantCulture));
+                Host.Step();
+                Input.SetAxis("Mouse ScrollWheel", 0f);
                 return;
             case "over":
                 Over(Listed(w[1]), w.Skip(2).ToArray());

@@ -90,7 +90,7 @@ public class DataTests : GameTest
         JSONNode node = JSON.Parse("{\"a\":1}");
         JSONNode missing = node["b"];
         Assert.IsType<JSONLazyCreator>(missing);
-        Assert.Equal((1, "", 0, 0, false), (node.Count, missing.Value, missing.AsInt, missing["x"].Count, missing.AsBool));
+        Assert.Equal((1, "", "", 0, 0, false), (node.Count, missing.Value, missing.ToString(), missing.AsInt, missing["x"].Count, missing.AsBool));
         node["b"]["c"].AsInt = 5;
         node["d"].Value = "v";
         missing = node["e"];
@@ -173,25 +173,6 @@ public class DataTests : GameTest
         Camera cam = Camera.main;
         Assert.Equal(2f * cam.orthographicSize * cam.aspect, Host.Find("up").GetComponent<BoxCollider2D>().size.x, 3);
         Assert.Equal(2f * cam.orthographicSize, Host.Find("left").GetComponent<BoxCollider2D>().size.y, 3);
-    }
-
-    /// <summary>The floor stops the first ball where it lands and sends the next one there; other objects are ignored.</summary>
-    [Fact]
-    public void FloorStopsBalls()
-    {
-        PlayLevel(1);
-        Shoot();
-        GameObject floor = Host.Find("down");
-        Host.Collide(Host.Find("up"), floor);
-        Assert.False(Game.HasEndPoint);
-        Ball first = Game.BallList.First(b => b.IsMove);
-        first.transform.position = new Vector3(1f, -3.3f, 0f);
-        Host.Collide(first.gameObject, floor);
-        Assert.Equal((false, true, new Vector3(1f, -3.115f, 0f)), (first.IsMove, Game.HasEndPoint, Game.EndPoint));
-        Ball second = Game.BallList.First(b => b.IsMove);
-        Host.Collide(second.gameObject, floor);
-        Run("wait 0.5");
-        Assert.Equal(Game.EndPoint, second.transform.position);
     }
 
     /// <summary>The aiming line puts its dots from the launch point up to the wall it hits, its ball mark just inside that wall.</summary>

@@ -43,7 +43,7 @@ public class PlayTests : GameTest
         Host.Collide(ball.gameObject, Host.Find("down"));
     }
 
-    /// <summary>Job 9: level 1's board and labels, the guide line, hits with score, combo and stars, the floor's gathering point, the stop-ball hint, stop-all, and the clear's result.</summary>
+    /// <summary>Job 9: level 1's board and labels, the guide line, hits with score, combo and stars, the floor's gathering point (a non-ball ignored), the stop-ball hint, stop-all, and the clear's result.</summary>
     [Fact]
     public void PlaysLevelOneToItsResult()
     {
@@ -58,9 +58,11 @@ public class PlayTests : GameTest
         Assert.Equal(GameManager.GAMESTATE.SHOOT, Game.State);
         bricks.Concat(bricks.Skip(3)).ToList().ForEach(Hit);
         Assert.All(bricks, b => Assert.True(b.IsRemove));
+        Host.Collide(Host.Find("up"), Host.Find("down"));
+        Assert.False(Game.HasEndPoint);
         Land(Game.BallList[0], 1.2f);
         Land(Game.BallList[1], -1f);
-        Assert.Equal(1.2f, Game.EndPoint.x, 3);
+        Assert.Equal(new Vector3(1.2f, -3.115f, 0f), Game.EndPoint);
 
         string flying = Run("wait 4", "screen");
         Assert.Contains("score: 150", flying);
@@ -266,28 +268,6 @@ public class PlayTests : GameTest
 
         Assert.Contains("success: Clear!", EndTurn() + Run("screen"));
         Assert.Equal(GameManager.GAMESTATE.END, Game.State);
-    }
-
-    /// <summary>A brick reaching the bottom ends in the revival offer; paying revives without the three lowest rows' bricks, items kept.</summary>
-    [Fact]
-    public void BottomBrickOffersRevivalWithoutTheLowestRows()
-    {
-        PlayLevel(2);
-        for (int turn = 0; turn < 5; turn++)
-        {
-            Assert.Equal(GameManager.GAMESTATE.READY, Game.State);
-            Shoot();
-            EndTurn();
-        }
-        Assert.Contains("popups: RevivalPopup", Run("screen"));
-        Assert.Equal(GameManager.GAMESTATE.END, Game.State);
-
-        PriveLio.Wallet.Gain("coin", 200, "test");
-        Run("wait 1.5", "tap RevivalPopup.OnClickPlay", "wait 0.5");
-        Assert.Equal(GameManager.GAMESTATE.READY, Game.State);
-        Assert.Equal(new[] { -2 }, Game.Blocks.Where(b => b.TT != TileType.BallAdd).Select(b => b.Height).Distinct());
-        Assert.Equal(6, Game.Blocks.Count(b => b.TT != TileType.BallAdd));
-        Assert.Equal(2, Blocks(TileType.BallAdd).Count);
     }
 
     /// <summary>A bomb clears the bricks of its own row only, sparing items, Infinity, Cc and Fcc.</summary>

@@ -296,11 +296,12 @@ public class PopupTests : GameTest
         Assert.Equal("ThankyouPopup", Top);
     }
 
-    /// <summary>Job 19: revival waits for its intro, opens the store with too few coins, and with 200 takes them and plays on.</summary>
+    /// <summary>Job 19: revival waits for its intro, opens the store with too few coins, and with 200 takes them and plays on without the three lowest rows' bricks, items kept.</summary>
     [Fact]
     public void RevivalCostsTwoHundredCoins()
     {
         Lose();
+        Assert.Equal(GameManager.GAMESTATE.END, Game.State);
         Run("tap RevivalPopup.OnClickPlay");
         Assert.Equal("RevivalPopup", Top);
         Run("wait 1.5", "tap RevivalPopup.OnClickPlay");
@@ -310,6 +311,7 @@ public class PopupTests : GameTest
         Run("tap RevivalPopup.OnClickPlay");
         Assert.Equal((50, null, GameManager.GAMESTATE.READY), (Coins, Top, Game.State));
         Assert.DoesNotContain(Game.Blocks, b => b.Height < -2 && b.TT == TileType.Normal);
+        Assert.Equal(2, Blocks(TileType.BallAdd).Count);
         Assert.Equal(2, PlayerPrefs.GetInt(RevivalPopup.FIRST_REVIVAL_LEVEL));
     }
 

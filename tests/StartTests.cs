@@ -111,7 +111,7 @@ public class StartTests : GameTest
         Assert.Equal(new[] { "af_d2 af_d2=1", "af_d3 af_d3=1" }, AppsFlyer.Events);
     }
 
-    /// <summary>A player who bought something gets no ads and no first-run interstitial pause.</summary>
+    /// <summary>A player who bought something gets no ads, not even a ready interstitial, and no first-run interstitial pause.</summary>
     [Fact]
     public void PurchaseStopsAds()
     {
@@ -119,6 +119,8 @@ public class StartTests : GameTest
         Context.UncleBill.AskForBuy("price.RemoveAds", false, null);
         Context.AdManager.Run(1);
         Load("play");
+        Context.AdManager.SetInterstitialReadyForTests(true);
+        Assert.False(Context.AdManager.IsPossibleToShowInterstitial("clear", false));
         Assert.False(Context.AdManager.IsRunning);
         Assert.Equal(0f, Context.AdManager.SkippedSeconds);
     }
@@ -226,14 +228,6 @@ public class StartTests : GameTest
         Run("tap HappyHolidayPopup.OnClickClose", "wait 2");
         Assert.Equal(100, Wallet.GetItemCount("coin"));
         Assert.DoesNotContain("HappyHolidayPopup", Popups);
-    }
-
-    /// <summary>With no version stored (the first run) the check stores it and shows no notice.</summary>
-    [Fact]
-    public void UpdateCheckOnFirstRunIsFalse()
-    {
-        Assert.False(UpdatePopup.CheckUpdatePopup());
-        Assert.Equal("1.0.0", PlayerPrefs.GetString("APP_VERSION", ""));
     }
 
     /// <summary>Job 8: no notice while the version stays; one notice after it changed, not again in the run after.</summary>

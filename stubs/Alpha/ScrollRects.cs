@@ -9,8 +9,6 @@ namespace Alpha
     public interface IScrollRectSnap
     {
         void OnChangeItem(int itemIndex, RectTransform item);
-
-        void OnUpdateItem(int itemIndex, RectTransform item);
     }
 
     /// <summary>A paged view whose pages are its transform's direct children; only the current one is active.</summary>

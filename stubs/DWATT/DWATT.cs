@@ -1,4 +1,4 @@
-// Stand-in for the publisher's analytics SDK: records and prints the events logged.
+// Stand-in for the publisher's analytics SDK: DWATTHelper records and prints the events logged, DWATTLight prints them.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -32,13 +32,5 @@ public static class DWATTHelper
 /// <summary>Light-weight timing events.</summary>
 public static class DWATTLight
 {
-    /// <summary>Events logged, e.g. "LoadCompleteTime 0.5 OUT".</summary>
-    public static readonly List<string> Events = new List<string>();
-
-    static DWATTLight()
-    {
-        Host.resetHooks += Events.Clear;
-    }
-
-    public static void logEvent(string name, string value, string kind) => DWATTHelper.Record(Events, name + " " + value + " " + kind);
+    public static void logEvent(string name, string value, string kind) => Debug.Log("Analytics: " + name + " " + value + " " + kind);
 }

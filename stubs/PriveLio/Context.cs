@@ -34,7 +34,6 @@ namespace PriveLio
                 Host.resetHooks += () =>
                 {
                     videoReady = interstitialReady = IsRunning = false;
-                    RunInterval = 0;
                     SkippedSeconds = 0f;
                     Shown.Clear();
                 };
@@ -42,8 +41,6 @@ namespace PriveLio
 
             /// <summary>Whether Run was called after the last Stop.</summary>
             public static bool IsRunning { get; private set; }
-
-            public static int RunInterval { get; private set; }
 
             public static float SkippedSeconds { get; private set; }
 
@@ -55,7 +52,8 @@ namespace PriveLio
 
             public static bool IsPossibleToShowVideo() => videoReady;
 
-            public static bool IsPossibleToShowInterstitial(string placement, bool force) => interstitialReady;
+            /// <summary>False after Stop, until Run.</summary>
+            public static bool IsPossibleToShowInterstitial(string placement, bool force) => IsRunning && interstitialReady;
 
             /// <summary>Answers true when a video was ready, else false.</summary>
             public static void ShowVideo(string placement, Action<bool> callback, int option = 0)
@@ -70,19 +68,20 @@ namespace PriveLio
                 callback?.Invoke(shown);
             }
 
+            /// <summary>Does nothing when none is ready.</summary>
             public static void ShowInterstitial(string placement, bool force, Action done)
             {
+                if (!interstitialReady)
+                {
+                    return;
+                }
                 interstitialReady = false;
                 Shown.Add("interstitial:" + placement);
                 Debug.Log("Ads: interstitial " + placement);
                 done?.Invoke();
             }
 
-            public static void Run(int interval)
-            {
-                IsRunning = true;
-                RunInterval = interval;
-            }
+            public static void Run(int interval) => IsRunning = true;
 
             public static void Stop() => IsRunning = false;
 

@@ -140,7 +140,7 @@ namespace UnityEngine
             foreach (var op in loads.ToList())
             {
                 op.progress = Math.Min(0.9f, op.progress + 0.3f);
-                if (op.framesLeft-- <= 0 && op.allowSceneActivation)
+                if (op.framesLeft-- <= 0)
                 {
                     loads.Remove(op);
                     LoadScene(op.sceneName);

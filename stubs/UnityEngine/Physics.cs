@@ -13,8 +13,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
-
     }
 
     public class BoxCollider2D : Collider2D
@@ -70,7 +68,7 @@ namespace UnityEngine
                     continue;
                 }
                 var scale = box.transform.lossyScale;
-                var center = (Vector2)box.transform.position + new Vector2(box.offset.x * scale.x, box.offset.y * scale.y);
+                var center = (Vector2)box.transform.position;
                 var half = new Vector2(Math.Abs(box.size.x * scale.x), Math.Abs(box.size.y * scale.y)) / 2f;
                 if (Intersect(origin - center, dir, half, out float t, out Vector2 normal) && t <= maxDistance)
                 {

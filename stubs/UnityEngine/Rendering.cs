@@ -65,10 +65,7 @@ namespace UnityEngine
 
         public void SetPositions(Vector3[] newPositions)
         {
-            for (int i = 0; i < newPositions.Length && i < positions.Length; i++)
-            {
-                positions[i] = newPositions[i];
-            }
+            positions = (Vector3[])newPositions.Clone();
         }
     }
 
@@ -83,12 +80,12 @@ namespace UnityEngine
         public Camera worldCamera;
     }
 
-    /// <summary>Records that it plays; no sound is made.</summary>
+    /// <summary>No sound is made.</summary>
     public class AudioSource : Behaviour
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() => isPlaying = true;
+        public void Play()
+        {
+        }
     }
 }
 

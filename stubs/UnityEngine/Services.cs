@@ -36,7 +36,7 @@ namespace UnityEngine
             {
                 case KeyCode.LeftBracket: return "[";
                 case KeyCode.RightBracket: return "]";
-                default: return key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9 ? ((int)key - 48).ToString() : key.ToString().ToLowerInvariant();
+                default: return key.ToString().ToLowerInvariant();
             }
         }
 
@@ -50,6 +50,9 @@ namespace UnityEngine
 
         /// <summary>Host: a key by Unity's name ("escape", "[") or by KeyCode name ("Escape").</summary>
         public static void SetKeyUp(string name) => pendingKeys.Add(Enum.TryParse(name, true, out KeyCode key) && name.Length > 1 ? KeyName(key) : name.ToLowerInvariant());
+
+        /// <summary>Host: the axis holds the value until set again.</summary>
+        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         public static void SetMouseButton(int button, bool held)
         {
@@ -85,7 +88,6 @@ namespace UnityEngine
         private class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -110,7 +112,6 @@ namespace UnityEngine
         private static void Remove(string key)
         {
             Data.ints.Remove(key);
-            Data.floats.Remove(key);
             Data.strings.Remove(key);
         }
 
@@ -128,7 +129,7 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
+        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.strings.ContainsKey(key);
         public static void DeleteKey(string key) => Remove(key);
 
         public static void Save()
@@ -325,7 +326,6 @@ namespace UnityEngine
 
         public float progress { get; internal set; }
         public bool isDone { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
 

@@ -142,7 +142,6 @@ namespace UnityEngine
     public enum KeyCode
     {
         Escape = 27,
-        Alpha0 = 48, Alpha9 = 57,
         LeftBracket = 91, RightBracket = 93
     }
 

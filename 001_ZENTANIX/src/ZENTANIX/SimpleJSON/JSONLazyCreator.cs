@@ -54,6 +54,11 @@ namespace ZENTANIX.SimpleJSON
             set { m_Node[m_Key] = new JSONData(value); }
         }
 
+        public override string ToString()
+        {
+            return string.Empty;
+        }
+
         public override int AsInt
         {
             get { return base.AsInt; }
