@@ -99,13 +99,15 @@ public class EditorTests : GameTest
         Assert.StartsWith("{\"key\":\"\",\"index\":0,\"tiles\":[{\"type\":16,\"life\":10,\"moveRange\":0},", file);
     }
 
-    /// <summary>The CSV export writes a title row and one row of counts per level file.</summary>
+    /// <summary>The CSV export writes a title row and one row of counts per level file, and leaves the current level on the board.</summary>
     [Fact]
     public void ExportsLevelCsv()
     {
         string folder = UseDataCopy();
         Load("edit");
-        Run("tap EditPage.SaveCSV", "wait 1.5");
+        string first = File.ReadAllText(folder + "/Data/text/levels/1.txt");
+        Run("tap EditPage.SaveCSV", "wait 1.5", "tap EditPage.OnClickSave");
+        Assert.Equal(JsonUtility.ToJson(JsonUtility.FromJson<Data.LevelData>(first)), File.ReadAllText(folder + "/Data/text/levels/1.txt"));
         string[] rows = File.ReadAllLines(folder + "/Data/text/level.csv").Where(l => l != "").ToArray();
         Assert.Equal(11, rows.Length);
         Assert.StartsWith("level_index,height,ballCount,rowhitCount,", rows[0]);

@@ -107,7 +107,7 @@ public class PlayTests : GameTest
             Game.Blocks.Where(b => b.TT != TileType.Normal).Select(b => b.TT));
     }
 
-    /// <summary>Job 10: three boosters fill the gauge and make the button usable (not before); undo takes back a booster collected in the shot; the armed aim draws the three-bounce golden line, the shot's power balls take two life, and undoing it leaves the booster armed.</summary>
+    /// <summary>Job 10: three boosters fill the gauge and make the button usable (not before); undo takes back a booster collected in the shot; the armed aim draws the three-bounce golden line inside the walls, the shot's power balls take two life, and undoing it leaves the booster armed.</summary>
     [Fact]
     public void FullGaugeArmsAGoldenPowerShot()
     {
@@ -136,6 +136,7 @@ public class PlayTests : GameTest
         Assert.True(Game.boosterHandler.IsArmed);
         Assert.Contains("gaugeBar: 0%", aim);
         Assert.Equal(3, Host.SceneObjects.Count(g => g.activeInHierarchy && g.GetComponent<Guide>() is Guide d && SpriteOf(d) == "obj_ball"));
+        Assert.All(Host.SceneObjects.Where(g => g.activeInHierarchy && g.GetComponent<Guide>() != null), g => Assert.InRange(g.transform.position.x, -3.25f, 3.25f));
 
         CBlock brick = Blocks(TileType.Normal)[0];
         for (int shot = 0; shot < 2; shot++)

@@ -144,7 +144,7 @@ public class PopupTests : GameTest
         Assert.Equal((GameManager.GAMESTATE.SHOOT, null), (Game.State, Top));
     }
 
-    /// <summary>Job 14: the level page's settings switch sound and push, open the support page with the app's ids and the privacy page, and lead to help.</summary>
+    /// <summary>Job 14: the level page's settings switch sound and push, open the support page (over https) with the app's ids and the privacy page, and lead to help.</summary>
     [Fact]
     public void LevelSettings()
     {
@@ -154,7 +154,7 @@ public class PopupTests : GameTest
             "tap LevelSettingPopup.OnClickPush", "tap LevelSettingPopup.OnClickContact", "tap LevelSettingPopup.OnClickGDPR");
         Assert.Equal((false, false, true), (APSound.EnableBGM, APSound.EnableSFX, APLNManager.IsEnabled));
         Assert.Equal(new[] { "AllUnregister", "Register ALARM_daily" }, Alarm.Events);
-        Assert.Contains($"OpenURL: http://help.privelio.com/faq/?adid={Profile.ADID}&appid=zentanix&app_version=1.0.0&os={Application.platform}&pubid=zentanix", text);
+        Assert.Contains($"OpenURL: https://help.privelio.com/faq/?adid={Profile.ADID}&appid=zentanix&app_version=1.0.0&os={Application.platform}&pubid=zentanix", text);
         Assert.Contains("OpenURL: https://help.privelio.com/faq/terms_private?os=", text);
         Run("tap LevelSettingPopup.OnClickHelp");
         Assert.Equal("HowToPlayPopup", Top);

@@ -61,7 +61,7 @@ public class StartTests : GameTest
         Assert.Contains("page: PlayPage", text);
     }
 
-    /// <summary>Job 2: Close opens each step's explanation, the links open their pages, Continue twice agrees and closes.</summary>
+    /// <summary>Job 2: Close opens each step's explanation, the links open their pages, Continue twice agrees and closes; a later Show opens the screen again.</summary>
     [Fact]
     public void GdprScreenButtons()
     {
@@ -80,6 +80,8 @@ public class StartTests : GameTest
         Run("tap GDPR.OnClickContinue");
         Assert.True(Platform.IsGDPRAgreed);
         Assert.Null(Host.Find("GDPR(Clone)"));
+        GDPR.Show(null);
+        Assert.Contains("textA: Step 1/2", Run("screen"));
     }
 
     /// <summary>Job 3: the first run plays level 1 and stores its time and version; a later run opens the level page and sends day 1.</summary>

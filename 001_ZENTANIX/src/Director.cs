@@ -57,7 +57,7 @@ public class Director : MonoBehaviour
         else
         {
             string key = PlayerPrefs.GetString("DataSet", string.Empty);
-            dataSet = "A";
+            dataSet = string.IsNullOrEmpty(key) ? "A" : key;
         }
 
         // The data container postfix and the analytics prefix both come from the same chosen data

@@ -285,7 +285,8 @@ public class EditPage : APPageHandler
     }
 
     /// <summary>
-    /// Clamps to the highest consecutive existing file, one below the first missing index.
+    /// Clamps to the highest consecutive existing file, one below the first missing index, and
+    /// not below 1.
     /// </summary>
     public void OnClickNextLevelLoad()
     {
@@ -294,7 +295,7 @@ public class EditPage : APPageHandler
 
         if (levelIndex >= index)
         {
-            levelIndex = index - 1;
+            levelIndex = Mathf.Max(index - 1, 1);
         }
         level.text = string.Format("{0}", levelIndex);
         Load();
@@ -421,7 +422,7 @@ public class EditPage : APPageHandler
 
     /// <summary>
     /// Coroutine that loads each level in turn and writes one CSV row per level to
-    /// Data/text/level.csv.
+    /// Data/text/level.csv, then loads the current level again.
     /// </summary>
     private IEnumerator CoSaveCSV()
     {
@@ -477,6 +478,8 @@ public class EditPage : APPageHandler
             datas[16] = (totalBlock > 0 ? totalLift / totalBlock : 0).ToString();
             rowData.Add(datas);
         }
+        // Puts the current level back on the board, so a later save writes its own file.
+        Load();
 
         string[][] output = new string[rowData.Count][];
 

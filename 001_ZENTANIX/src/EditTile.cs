@@ -168,9 +168,10 @@ public class EditTile : MonoBehaviour {
 
     public void OnValueCanged(string s) {
         int value = tileData.life;
-        // Unparseable text keeps the old life. baseLife is never changed here.
+        // Unparseable text keeps the old life. A typed life is also the new base for the click
+        // multiplier.
         if (int.TryParse(s, out value)) {
-            tileData.life = value;
+            baseLife = tileData.life = value;
         }
         textLife.text = string.Format("{0}", tileData.life);
         Debug.Log("aaaaaaaaA");

@@ -24,8 +24,8 @@ public class GDPR : MonoBehaviour
     }
 
     /// <summary>
-    /// Set by OnDestroy and never cleared. After any GDPR object is destroyed, Instance returns
-    /// null for the rest of the run.
+    /// Set on quit, so nothing is created while the app shuts down; a destroyed screen is created
+    /// again by the next Show.
     /// </summary>
     private static bool applicationIsQuitting = false;
 
@@ -90,7 +90,7 @@ public class GDPR : MonoBehaviour
 
     private static object _lock = new object();
 
-    private void OnDestroy()
+    private void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }
@@ -126,8 +126,6 @@ public class GDPR : MonoBehaviour
             {
                 callback.Invoke();
             }
-            // Clearing _instance does not re-enable Instance, because OnDestroy has already set
-            // applicationIsQuitting.
             gameObject.SetActive(false);
             Destroy(gameObject);
             _instance = null;

@@ -153,9 +153,8 @@ public class GuideLine : MonoBehaviour
             }
         }
 
-        // This reflects the last stored direction a second time off the last hit normal, and the
-        // tail starts from the last bounce point.
-        _dir = Vector3.Reflect(pos[pos.Count - 1], hit.normal);
+        // The tail starts from the last bounce point along the direction leaving it.
+        _dir = pos[pos.Count - 1];
         initialPos = pos[pos.Count - 2];
         for (int i = 0; i < 6; i++)
         {

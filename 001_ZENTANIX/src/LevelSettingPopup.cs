@@ -105,7 +105,7 @@ public class LevelSettingPopup : APPopupHandler
 
         Debug.Log(pubid);
 
-        string url = string.Format("http://help.privelio.com/faq/?adid={0}&appid={1}&app_version={2}&os={3}&pubid={4}", adid, appId, appVersion, os, pubid);
+        string url = string.Format("https://help.privelio.com/faq/?adid={0}&appid={1}&app_version={2}&os={3}&pubid={4}", adid, appId, appVersion, os, pubid);
         PriveLio.Platform.SetRecoverPoint("support");
         Application.OpenURL(url);
     }

@@ -63,9 +63,9 @@ public class ScoreHandler : MonoBehaviour
     {
         queueCount++;
         var effect = Alpha.Singleton<ObjectPoolManager>.Instance.GetObject<ScoreEffect>("ScoreEffect");
-        // Shows the value the coroutine will add for this block; with two blocks already scored
-        // this turn, it shows 30.
-        effect.Show((removeBlockCount + 1) * 10, pos);
+        // Shows the value the coroutine will add for this block; with two blocks already scored or
+        // queued this turn, it shows 30.
+        effect.Show((removeBlockCount + queueCount) * 10, pos);
 
         if(queueCount == 1 && coroutine == null)
         {
@@ -78,6 +78,7 @@ public class ScoreHandler : MonoBehaviour
         while(queueCount > 0)
         {
             removeBlockCount++;
+            queueCount--;
             currentScore += removeBlockCount * 10;
             score.text = string.Format("{0}", currentScore);
 
@@ -93,12 +94,12 @@ public class ScoreHandler : MonoBehaviour
                 }
                 else if (currentScore <= star2Score)
                 {
-                    goalAmount = 0.4f * currentScore / star2Score;
+                    goalAmount = 0.4f * (currentScore - star1Score) / (star2Score - star1Score);
                     goalAmount += 0.2f;
                 }
                 else
                 {
-                    goalAmount = 0.4f * currentScore / star3Score;
+                    goalAmount = 0.4f * (currentScore - star2Score) / (star3Score - star2Score);
                     goalAmount += 0.6f;
                 }
 
@@ -152,8 +153,6 @@ public class ScoreHandler : MonoBehaviour
                     yield return new WaitForEndOfFrame(); 
                 }
             }
-
-            queueCount--;
 
             if(queueCount < 0)
             {
@@ -222,12 +221,12 @@ public class ScoreHandler : MonoBehaviour
         }
         else if (currentScore <= star2Score)
         {
-            goalAmount = 0.4f * currentScore / star2Score;
+            goalAmount = 0.4f * (currentScore - star1Score) / (star2Score - star1Score);
             goalAmount += 0.2f;
         }
         else
         {
-            goalAmount = 0.4f * currentScore / star3Score;
+            goalAmount = 0.4f * (currentScore - star2Score) / (star3Score - star2Score);
             goalAmount += 0.6f;
         }
 
@@ -237,6 +236,7 @@ public class ScoreHandler : MonoBehaviour
         stars[0].SetActive(progress.fillAmount >= 0.2f);
         stars[1].SetActive(progress.fillAmount >= 0.6f);
         stars[2].SetActive(progress.fillAmount >= 1f);
+        starCount = stars[2].activeSelf ? 3 : stars[1].activeSelf ? 2 : stars[0].activeSelf ? 1 : 0;
     }
 
     /// <summary>

@@ -164,7 +164,7 @@ namespace ZENTANIX.SimpleJSON
                     builder.Append(", ");
                 ++i;
                 builder.Append("\n" + prefixString);
-                builder.AppendFormat("\"{0}\": ", N.Key);
+                builder.AppendFormat("\"{0}\": ", JSONNode.Escape(N.Key));
                 N.Value.ToJSON(prefix + 1, builder);
             }
             builder.Append("\n" + prefixString + "}");
