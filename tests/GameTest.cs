@@ -26,7 +26,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("GAME_PREFS_PATH", Path.Combine(folder, "prefs.json"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.GetFullPath(Path.Combine(SourceFolder(), "..", "001_ZENTANIX")));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.GetFullPath(Path.Combine(SourceFolder(), "..", "Assets")));
         Start();
         Console.SetOut(output);
     }

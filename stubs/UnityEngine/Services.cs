@@ -150,7 +150,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>GAME_DATA_PATH, else the 001_ZENTANIX folder found walking up from the current directory, then from the program's.</summary>
+        /// <summary>GAME_DATA_PATH, else the Assets folder found walking up from the current directory, then from the program's.</summary>
         public static string dataPath
         {
             get
@@ -164,14 +164,14 @@ namespace UnityEngine
                 {
                     for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                     {
-                        var candidate = Path.Combine(dir.FullName, "001_ZENTANIX");
+                        var candidate = Path.Combine(dir.FullName, "Assets");
                         if (Directory.Exists(candidate))
                         {
                             return candidate;
                         }
                     }
                 }
-                return Path.Combine(Directory.GetCurrentDirectory(), "001_ZENTANIX");
+                return Path.Combine(Directory.GetCurrentDirectory(), "Assets");
             }
         }
 
