@@ -35,8 +35,8 @@ public class BombBlock : CBlock
             // x 4 gives tx 26 and row start 22.
             int tx = (Height + 5) * Singleton<GameManager>.Instance.Width + x;
             int startIndex = tx - (tx % Singleton<GameManager>.Instance.Width);
-            // Clears 11 cells from the row start, which covers the row only when Width is 11.
-            for (int i = startIndex; i < startIndex + 11; ++i)
+            // Clears the whole row from its start.
+            for (int i = startIndex; i < startIndex + Singleton<GameManager>.Instance.Width; ++i)
             {
                 block = Singleton<GameManager>.Instance.Slots[i].Block;
 

@@ -49,7 +49,7 @@ public class EditPage : APPageHandler
     private int levelIndex = 1;
     private int height = 11;
     private int totalBlock = 0;
-    private int totalLift = 0;
+    private int totalLife = 0;
     private int normalCount = 0;
     private int ldCount = 0;
     private int luCount = 0;
@@ -83,7 +83,7 @@ public class EditPage : APPageHandler
         if (editorManager.tileList.Count > 0)
         {
             totalBlock = 0;
-            totalLift = 0;
+            totalLife = 0;
             normalCount = 0;
             ldCount = 0;
             luCount = 0;
@@ -127,7 +127,7 @@ public class EditPage : APPageHandler
                 else if (editorManager.tileList[i].tileData.type == (int)TileType.RowHit)
                 {
                     // Types that end with continue are counted by type but left out of totalBlock
-                    // and totalLift, and so out of the life average.
+                    // and totalLife, and so out of the life average.
                     rowHitCount++;
                     continue;
                 }
@@ -188,7 +188,7 @@ public class EditPage : APPageHandler
                 // Normal, the four direction types, Fixed, Co, Cc, Fco, Fcc and Bomb fall through
                 // to here and add to the average.
                 totalBlock++;
-                totalLift += editorManager.tileList[i].tileData.life;
+                totalLife += editorManager.tileList[i].tileData.life;
             }
             // Guards the division; with no counted blocks the average label keeps its previous
             // text.
@@ -196,7 +196,7 @@ public class EditPage : APPageHandler
             {
                 // Integer division, so the average is rounded toward zero: a total life of 10 over
                 // 4 blocks shows 2.
-                avgBlock.text = string.Format("total:{0}\nlife avg:{1}", totalBlock, totalLift/totalBlock);
+                avgBlock.text = string.Format("total:{0}\nlife avg:{1}", totalBlock, totalLife/totalBlock);
             }
             blockCount.text = string.Format("normal:{0}\nld:{1}\nlu:{2}\nrd:{3}\nru:{4}\nrowhit:{5}\ncolumnhit:{6}\nmoveup:{7}\nfixed:{8}\ninfinityfixed:{9}\nco:{10}\ncc:{11}\nfco:{12}\nfcc:{13}\nbomb:{14}\nballadd:{15}\nbooster:{16}", normalCount, ldCount, luCount, rdCount, ruCount, rowHitCount, columnHitCount, moveupCount, fixedCount, infinityfixedCount, coCount, ccCount, fcoCount, fccCount, bombCount, balladdCount, boosterCount);
         }
@@ -473,9 +473,9 @@ public class EditPage : APPageHandler
             datas[12] = bombCount.ToString();
             datas[13] = balladdCount.ToString();
             datas[14] = boosterCount.ToString();
-            datas[15] = totalLift.ToString();
+            datas[15] = totalLife.ToString();
             // Same integer average as the label, and 0 for a level with no counted blocks.
-            datas[16] = (totalBlock > 0 ? totalLift / totalBlock : 0).ToString();
+            datas[16] = (totalBlock > 0 ? totalLife / totalBlock : 0).ToString();
             rowData.Add(datas);
         }
         // Puts the current level back on the board, so a later save writes its own file.

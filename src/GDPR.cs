@@ -78,7 +78,7 @@ public class GDPR : MonoBehaviour
                             prefab = Resources.Load("GDPR", typeof(GameObject)) as GameObject;
                         }
 
-                        GameObject singleton = Instantiate(prefab) as GameObject;
+                        GameObject singleton = Instantiate(prefab);
                         _instance = singleton.GetComponent<GDPR>();
                     }
                 }

@@ -43,8 +43,8 @@ public class LevelPage : APPageHandler
 
         // Rounds the level count down to whole rows: 23 levels give 20 cells, so the last partial
         // row is not shown.
-        int dummy = DataContainer<Root>.Data.pack.levels.Count % width;
-        var current = DataContainer<Root>.Data.pack.levels.Count - dummy;
+        int remainder = DataContainer<Root>.Data.pack.levels.Count % width;
+        var current = DataContainer<Root>.Data.pack.levels.Count - remainder;
 
         rect.OnRelease += OnRelease;
         rect.OnInstantiate += OnInstantiate;
@@ -54,8 +54,8 @@ public class LevelPage : APPageHandler
 
         // Starting cell: the row of the current level, moved back 10 cells (two rows) and capped
         // so the last 20 cells still fill the view. For example, index 37 starts at cell 25.
-        dummy = DataContainer<Root>.Data.gameData.record.currentLevelIndex % width;
-        current = DataContainer<Root>.Data.gameData.record.currentLevelIndex - dummy;
+        remainder = DataContainer<Root>.Data.gameData.record.currentLevelIndex % width;
+        current = DataContainer<Root>.Data.gameData.record.currentLevelIndex - remainder;
 
         if (current > 10)
         {
@@ -97,15 +97,15 @@ public class LevelPage : APPageHandler
         var item = transform.GetComponent<LevelWidget>();
         int idx = i;
         // Rows alternate direction in a snake pattern. On odd rows the cell order is mirrored
-        // within the row: i = 5..9 maps to levels 9..5, because i+(5-r)-(r+1) equals row start + 4
-        // - r.
-        if ((i / 5) % 2 == 0)
+        // within the row: i = 5..9 maps to levels 9..5, because i+(width-r)-(r+1) is the row
+        // start plus width-1-r.
+        if ((i / width) % 2 == 0)
         {
             item.Init(i, idx, DataContainer<Root>.Data.pack.levels[idx]);
         }
         else
         {
-            idx = i + (5 - (i % 5)) - (i % 5 + 1);
+            idx = i + (width - (i % width)) - (i % width + 1);
             item.Init(i, idx, DataContainer<Root>.Data.pack.levels[idx]);
         }
 
@@ -214,7 +214,6 @@ public class LevelPage : APPageHandler
         {
             if (p != null)
             {
-                string param = p as string;
                 // Only the "help" result opens the how-to-play popup; all other results are
                 // ignored.
                 if (p.Equals("help"))

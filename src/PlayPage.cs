@@ -295,7 +295,6 @@ public class PlayPage : APPageHandler
         {
             if (p != null)
             {
-                string result = p as string;
                 if (p.Equals("home"))
                 {
                     APPopupManager.Show("QuitPopup", this, "play");
@@ -394,7 +393,6 @@ public class PlayPage : APPageHandler
             {
                 if (p != null)
                 {
-                    string result = p as string;
                     if (p.Equals("home"))
                     {
                         APPopupManager.Show("QuitPopup", this, "play");

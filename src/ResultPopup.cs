@@ -213,11 +213,11 @@ public class ResultPopup : APPopupHandler
 
         // Bar starts one level behind so it visibly fills to the new count; an already-cleared
         // level starts full at its current value.
-        float startAmount = (float)(DataContainer<Root>.Data.gameData.record.currentLevelIndex - 1 - beforeTotalCount) / (float)levelCount;
+        float startAmount = (float)(DataContainer<Root>.Data.gameData.record.currentLevelIndex - 1 - beforeTotalCount) / levelCount;
 
         if (isAlreadyClear)
         {
-            startAmount = (float)(DataContainer<Root>.Data.gameData.record.currentLevelIndex - beforeTotalCount) / (float)levelCount;
+            startAmount = (float)(DataContainer<Root>.Data.gameData.record.currentLevelIndex - beforeTotalCount) / levelCount;
         }
 
         rewardProgress.fillAmount = startAmount;
@@ -255,7 +255,7 @@ public class ResultPopup : APPopupHandler
 
         yield return new WaitForSeconds(0.1f);
 
-        float endAmount = (float)(DataContainer<Root>.Data.gameData.record.currentLevelIndex - beforeTotalCount) / (float)levelCount;
+        float endAmount = (float)(DataContainer<Root>.Data.gameData.record.currentLevelIndex - beforeTotalCount) / levelCount;
 
         // Fills at one unit per second, capped at 1 so a full tier stops exactly at the end.
         while (rewardProgress.fillAmount < endAmount && rewardProgress.fillAmount < 1f)
@@ -323,7 +323,7 @@ public class ResultPopup : APPopupHandler
         rubyCount.text = string.Format("x{0}", reward);
         rewardCountText.text = string.Format("{0}/{1}", DataContainer<Root>.Data.gameData.record.currentLevelIndex - beforeTotalCount, levelCount);
         
-        float startAmount = (float)(DataContainer<Root>.Data.gameData.record.currentLevelIndex - beforeTotalCount) / (float)levelCount;
+        float startAmount = (float)(DataContainer<Root>.Data.gameData.record.currentLevelIndex - beforeTotalCount) / levelCount;
 
         rewardProgress.fillAmount = startAmount;
         itemShine.SetActive(false);
