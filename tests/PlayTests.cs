@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 9-12 (playing a level, booster, tutorials, day/night theme) and the play rules of DESIGN.md section 7.</summary>
+/// <summary>Playing a level, the booster, tutorials, the day/night theme and the play rules.</summary>
 public class PlayTests : GameTest
 {
     private static T Field<T>(object target, string name)
@@ -43,7 +43,7 @@ public class PlayTests : GameTest
         Host.Collide(ball.gameObject, Host.Find("down"));
     }
 
-    /// <summary>Job 9: level 1's board and labels, the guide line, hits with score, combo and stars, the floor's gathering point (a non-ball ignored), the stop-ball hint, stop-all, and the clear's result.</summary>
+    /// <summary>Level 1's board and labels, the guide line, hits with score, combo and stars, the floor's gathering point (a non-ball ignored), the stop-ball hint, stop-all, and the clear's result.</summary>
     [Fact]
     public void PlaysLevelOneToItsResult()
     {
@@ -78,7 +78,7 @@ public class PlayTests : GameTest
         Assert.Contains("success: Clear!", end);
     }
 
-    /// <summary>Job 9's items: row and column lines hit their line once, move-up turns the ball up, the extra ball joins at the turn's end, the booster fills the gauge; line items stay.</summary>
+    /// <summary>Items: row and column lines hit their line once, move-up turns the ball up, the extra ball joins at the turn's end, the booster fills the gauge; line items stay.</summary>
     [Fact]
     public void ItemsActWhenABallPasses()
     {
@@ -107,7 +107,7 @@ public class PlayTests : GameTest
             Game.Blocks.Where(b => b.TT != TileType.Normal).Select(b => b.TT));
     }
 
-    /// <summary>Job 10: three boosters fill the gauge and make the button usable (not before); undo takes back a booster collected in the shot; the armed aim draws the three-bounce golden line inside the walls, the shot's power balls take two life, and undoing it leaves the booster armed.</summary>
+    /// <summary>Three boosters fill the gauge and make the button usable (not before); undo takes back a booster collected in the shot; the armed aim draws the three-bounce golden line inside the walls, the shot's power balls take two life, and undoing it leaves the booster armed.</summary>
     [Fact]
     public void FullGaugeArmsAGoldenPowerShot()
     {
@@ -151,7 +151,7 @@ public class PlayTests : GameTest
         }
     }
 
-    /// <summary>Job 11: level 1 shows the aiming step with the hand, the shot brings the second step, which closes itself after two seconds.</summary>
+    /// <summary>Level 1 shows the aiming step with the hand, the shot brings the second step, which closes itself after two seconds.</summary>
     [Fact]
     public void LevelOneTutorialHasTwoSteps()
     {
@@ -168,7 +168,7 @@ public class PlayTests : GameTest
         Assert.False(Game.tutorialHandler.IsTutorial);
     }
 
-    /// <summary>Job 11: level 4's first overlay lifts the boosters above it until OK; a full gauge opens the second while the balls fly, whose booster arms the next shot.</summary>
+    /// <summary>Level 4's first overlay lifts the boosters above it until OK; a full gauge opens the second while the balls fly, whose booster arms the next shot.</summary>
     [Fact]
     public void LevelFourBoosterOverlaysCloseWithOkAndBooster()
     {
@@ -193,7 +193,7 @@ public class PlayTests : GameTest
         Assert.Equal(1, brick.Life);
     }
 
-    /// <summary>Job 11: Escape closes level 4's first booster overlay as OK does.</summary>
+    /// <summary>Escape closes level 4's first booster overlay as OK does.</summary>
     [Fact]
     public void EscapeClosesTheFirstBoosterOverlay()
     {
@@ -203,7 +203,7 @@ public class PlayTests : GameTest
         Assert.Null(APPopupManager.CurrentPopup);
     }
 
-    /// <summary>Job 12: the play page's toggle turns every themed part to night, a restarted game keeps it, and it is locked while balls fly.</summary>
+    /// <summary>The play page's toggle turns every themed part to night, a restarted game keeps it, and it is locked while balls fly.</summary>
     [Fact]
     public void NightThemeIsFollowedAndKept()
     {

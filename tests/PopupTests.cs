@@ -59,7 +59,7 @@ public class PopupTests : GameTest
         Assert.Equal("RevivalPopup", Top);
     }
 
-    /// <summary>Job 6: the first claim pays day 1's 5 coins with a flying coin, the label follows, and not again that day.</summary>
+    /// <summary>The first claim pays day 1's 5 coins with a flying coin, the label follows, and not again that day.</summary>
     [Fact]
     public void DailyRewardPaysTheDayOncePerDay()
     {
@@ -78,7 +78,7 @@ public class PopupTests : GameTest
         Assert.Null(Top);
     }
 
-    /// <summary>Job 6: after day 7 the cycle starts again at day 1, and closing pays it too.</summary>
+    /// <summary>After day 7 the cycle starts again at day 1, and closing pays it too.</summary>
     [Fact]
     public void DailyRewardCycleRestartsAfterDaySeven()
     {
@@ -90,7 +90,7 @@ public class PopupTests : GameTest
         Assert.Equal((5, 1), (Coins, PlayerPrefs.GetInt("REARD_GET_COUNT")));
     }
 
-    /// <summary>Job 6: with a video ready the video button shows, and watching it pays double with two coins.</summary>
+    /// <summary>With a video ready the video button shows, and watching it pays double with two coins.</summary>
     [Fact]
     public void DailyRewardVideoDoubles()
     {
@@ -105,7 +105,7 @@ public class PopupTests : GameTest
         Assert.Equal(new[] { "video:rewardad" }, Ads.Shown);
     }
 
-    /// <summary>Job 13: the pause menu resumes, helps, resets the level, switches sound and push, opens the privacy page and gives up the round.</summary>
+    /// <summary>The pause menu resumes, helps, resets the level, switches sound and push, opens the privacy page and gives up the round.</summary>
     [Fact]
     public void PauseMenuOnThePlayPage()
     {
@@ -131,7 +131,7 @@ public class PopupTests : GameTest
         Assert.Equal(("LevelPage", null), (APPageManager.CurrentPage.name, Top));
     }
 
-    /// <summary>Job 13: the pause menu waits while balls fly and while a tutorial runs.</summary>
+    /// <summary>The pause menu waits while balls fly and while a tutorial runs.</summary>
     [Fact]
     public void PauseOnlyWhenReadyOutsideTutorial()
     {
@@ -144,7 +144,7 @@ public class PopupTests : GameTest
         Assert.Equal((GameManager.GAMESTATE.SHOOT, null), (Game.State, Top));
     }
 
-    /// <summary>Job 14: the level page's settings switch sound and push, open the support page (over https) with the app's ids and the privacy page, and lead to help.</summary>
+    /// <summary>The level page's settings switch sound and push, open the support page (over https) with the app's ids and the privacy page, and lead to help.</summary>
     [Fact]
     public void LevelSettings()
     {
@@ -160,7 +160,7 @@ public class PopupTests : GameTest
         Assert.Equal("HowToPlayPopup", Top);
     }
 
-    /// <summary>Job 14: a Korean bundle id gives its third part as the publisher, and the app id loses its spaces.</summary>
+    /// <summary>A Korean bundle id gives its third part as the publisher, and the app id loses its spaces.</summary>
     [Fact]
     public void ContactLinkForKoreanBundle()
     {
@@ -180,7 +180,7 @@ public class PopupTests : GameTest
         }
     }
 
-    /// <summary>Job 15: five pages with previous/next, the "n/5" label, and page 1 again after closing.</summary>
+    /// <summary>Five pages with previous/next, the "n/5" label, and page 1 again after closing.</summary>
     [Fact]
     public void HowToPlayPages()
     {
@@ -196,7 +196,7 @@ public class PopupTests : GameTest
         Assert.Contains("Drag the slider", text);
     }
 
-    /// <summary>Job 16: on the level page Escape asks to quit; no and Escape close it, yes quits the app.</summary>
+    /// <summary>On the level page Escape asks to quit; no and Escape close it, yes quits the app.</summary>
     [Fact]
     public void QuitPopupOnTheLevelPage()
     {
@@ -212,7 +212,7 @@ public class PopupTests : GameTest
         Assert.True(Host.QuitRequested);
     }
 
-    /// <summary>Job 17: clearing level 5 shows three stars, fills the tier bar, pays the tier's coins on next, checks the interstitial and saves progress.</summary>
+    /// <summary>Clearing level 5 shows three stars, fills the tier bar, pays the tier's coins on next, checks the interstitial and saves progress.</summary>
     [Fact]
     public void ResultFillsTheTierAndPaysIt()
     {
@@ -235,7 +235,7 @@ public class PopupTests : GameTest
         Assert.Equal(1f, ((UnityEngine.UI.Image)Scenes.Get(result, "rewardProgress")).fillAmount);
     }
 
-    /// <summary>Job 17: a level cleared before shows so and pays no tier coins.</summary>
+    /// <summary>A level cleared before shows so and pays no tier coins.</summary>
     [Fact]
     public void ResultForAClearedLevelPaysNoTier()
     {
@@ -247,7 +247,7 @@ public class PopupTests : GameTest
         Assert.Equal((0, null), (Coins, Top));
     }
 
-    /// <summary>Job 17: with a video ready the result pays 10 coins for it, then close goes to the level page.</summary>
+    /// <summary>With a video ready the result pays 10 coins for it, then close goes to the level page.</summary>
     [Fact]
     public void ResultVideoBonusThenClose()
     {
@@ -261,7 +261,7 @@ public class PopupTests : GameTest
         Assert.Equal(("LevelPage", null), (APPageManager.CurrentPage.name, Top));
     }
 
-    /// <summary>Job 18: at level 10 having fun? yes leads to the rating, which opens the store and thanks; only once.</summary>
+    /// <summary>At level 10 having fun? yes leads to the rating, which opens the store and thanks; only once.</summary>
     [Fact]
     public void RatingFlowAtLevelTen()
     {
@@ -277,7 +277,7 @@ public class PopupTests : GameTest
         Assert.Equal("ResultPopup", Top);
     }
 
-    /// <summary>Job 18: the level-69 prompt is skipped after a thank-you; without one, no leads to feedback and the support page.</summary>
+    /// <summary>The level-69 prompt is skipped after a thank-you; without one, no leads to feedback and the support page.</summary>
     [Fact]
     public void RatingAtLevel69AndFeedback()
     {
@@ -296,7 +296,7 @@ public class PopupTests : GameTest
         Assert.Equal("ThankyouPopup", Top);
     }
 
-    /// <summary>Job 19: revival waits for its intro, opens the store with too few coins, and with 200 takes them and plays on without the three lowest rows' bricks, items kept.</summary>
+    /// <summary>Revival waits for its intro, opens the store with too few coins, and with 200 takes them and plays on without the three lowest rows' bricks, items kept.</summary>
     [Fact]
     public void RevivalCostsTwoHundredCoins()
     {
@@ -315,7 +315,7 @@ public class PopupTests : GameTest
         Assert.Equal(2, PlayerPrefs.GetInt(RevivalPopup.FIRST_REVIVAL_LEVEL));
     }
 
-    /// <summary>Job 19: no thanks shows the failed result, whose retry replays the level without progress.</summary>
+    /// <summary>No thanks shows the failed result, whose retry replays the level without progress.</summary>
     [Fact]
     public void RevivalNoThanksShowsTheResult()
     {
@@ -326,7 +326,7 @@ public class PopupTests : GameTest
         Assert.Contains("LEVEL-2", Run("screen"));
     }
 
-    /// <summary>Job 20: the shop shows prices; an unpaid purchase pays nothing; paid packs fly coins, remove-ads hides its offer, the first buy is logged once; restore opens.</summary>
+    /// <summary>The shop shows prices; an unpaid purchase pays nothing; paid packs fly coins, remove-ads hides its offer, the first buy is logged once; restore opens.</summary>
     [Fact]
     public void ShopBuysOnlyWhenPaid()
     {
@@ -346,7 +346,7 @@ public class PopupTests : GameTest
         Assert.Equal(("100", "RestorePopup"), (Text(store, "coinText"), Top));
     }
 
-    /// <summary>Job 20: the store's video pays 10 coins only while an ad is ready.</summary>
+    /// <summary>The store's video pays 10 coins only while an ad is ready.</summary>
     [Fact]
     public void ShopVideoCoins()
     {
@@ -361,7 +361,7 @@ public class PopupTests : GameTest
         Assert.Equal((10, 1, "btn_green_shop_grey"), (Coins, Flying, button.sprite.name));
     }
 
-    /// <summary>Job 21: restore gives back a lost non-consumable once and sets the restored flag.</summary>
+    /// <summary>Restore gives back a lost non-consumable once and sets the restored flag.</summary>
     [Fact]
     public void RestoreGivesBackNonConsumables()
     {

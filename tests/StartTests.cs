@@ -20,7 +20,7 @@ public class StartTests : GameTest
         return Load("play");
     }
 
-    /// <summary>Job 1: the theme follows the date, the EU waits for GDPR consent, then play loads while both bars fill.</summary>
+    /// <summary>The theme follows the date, the EU waits for GDPR consent, then play loads while both bars fill.</summary>
     [Fact]
     public void LoadingWaitsForConsentThenLoadsPlay()
     {
@@ -61,7 +61,7 @@ public class StartTests : GameTest
         Assert.Contains("page: PlayPage", text);
     }
 
-    /// <summary>Job 2: Close opens each step's explanation, the links open their pages, Continue twice agrees and closes; a later Show opens the screen again.</summary>
+    /// <summary>Close opens each step's explanation, the links open their pages, Continue twice agrees and closes; a later Show opens the screen again.</summary>
     [Fact]
     public void GdprScreenButtons()
     {
@@ -84,7 +84,7 @@ public class StartTests : GameTest
         Assert.Contains("textA: Step 1/2", Run("screen"));
     }
 
-    /// <summary>Job 3: the first run plays level 1 and stores its time and version; a later run opens the level page and sends day 1.</summary>
+    /// <summary>The first run plays level 1 and stores its time and version; a later run opens the level page and sends day 1.</summary>
     [Fact]
     public void DirectorFirstAndLaterRun()
     {
@@ -154,7 +154,7 @@ public class StartTests : GameTest
         Assert.Equal(new[] { "UNDER_100_COINS 1" }, DWATTHelper.Events);
     }
 
-    /// <summary>Job 4: widgets in snake order with locks, stars, arrows, reward icon and the current level's pudding; a locked tap does nothing, an open one plays.</summary>
+    /// <summary>Widgets in snake order with locks, stars, arrows, reward icon and the current level's pudding; a locked tap does nothing, an open one plays.</summary>
     [Fact]
     public void LevelSelectPage()
     {
@@ -189,7 +189,7 @@ public class StartTests : GameTest
         Assert.Contains("LEVEL-7", text);
     }
 
-    /// <summary>Job 5: no holiday gift today, the update notice, then the daily reward, whose coins reach the page's label.</summary>
+    /// <summary>No holiday gift today, the update notice, then the daily reward, whose coins reach the page's label.</summary>
     [Fact]
     public void StartUpPopupsChain()
     {
@@ -205,7 +205,7 @@ public class StartTests : GameTest
         Assert.Contains("coins: 5", text);
     }
 
-    /// <summary>Job 7: the holiday gift pays 100 coins once and marks itself shown.</summary>
+    /// <summary>The holiday gift pays 100 coins once and marks itself shown.</summary>
     [Fact]
     public void HolidayGiftPaysOnce()
     {
@@ -232,7 +232,7 @@ public class StartTests : GameTest
         Assert.DoesNotContain("HappyHolidayPopup", Popups);
     }
 
-    /// <summary>Job 8: no notice while the version stays; one notice after it changed, not again in the run after.</summary>
+    /// <summary>No notice while the version stays; one notice after it changed, not again in the run after.</summary>
     [Fact]
     public void UpdateNoticeOnceAfterVersionChange()
     {
